@@ -1,0 +1,16 @@
+using System.Runtime.Serialization;
+using System.Web;
+
+namespace IndesignService
+{
+    [DataContract]
+    public class FaultExceptions
+    {
+        [DataMember]
+        public string Code { get; set; }
+        [DataMember]
+        public string Message { get; set; }
+        [DataMember]
+        public string Description { get; set; }
+    }
+}

@@ -35,11 +35,15 @@ check()
 }
 
 check "Login answers the user's pending catalogs" [ "$(login one@example.com secret)" = '[{"Id":1,"Name":"Spring","XmlFileName":"spring.xml"}]' ]
-check "a wrong password is refused" grep -qvF XmlFileName <<< "$(login one@example.com wrong)"
-check "an unknown email is refused" grep -qvF XmlFileName <<< "$(login nobody@example.com secret)"
-check "an empty password is refused" grep -qvF XmlFileName <<< "$(login one@example.com '')"
+check "a wrong password is refused" grep -qF "Invalid Username and Password" <<< "$(login one@example.com wrong)"
+check "an unknown email is refused" grep -qF "Invalid Username and Password" <<< "$(login nobody@example.com secret)"
+check "an empty password is refused" grep -qF "Invalid Username and Password" <<< "$(login one@example.com '')"
 check "UpdateIndesignFilePath answers file Updated" [ "$(call UpdateIndesignFilePath '<id>1</id><filepath>/done/spring.indd</filepath>')" = '"file Updated"' ]
 check "the updated catalog leaves Login's pending list" [ "$(login one@example.com secret)" = '[]' ]
+check "GetCatalogXmlbyName answers its catalog with FileUrl" [ "$(call GetCatalogXmlbyName '<catalogName>Autumn</catalogName>')" = '[{"Id":3,"Name":"Autumn","XmlFileName":"autumn.xml","FileUrl":"http://127.0.0.1:8090/data/autumn.xml"}]' ]
+check "GetCatalogXmlbyId answers its catalog with FileUrl" [ "$(call GetCatalogXmlbyId '<catalogId>2</catalogId>')" = '[{"Id":2,"Name":"Summer","XmlFileName":"summer.xml","FileUrl":"http://127.0.0.1:8090/data/summer.xml"}]' ]
+check "a name with no catalog answers []" [ "$(call GetCatalogXmlbyName '<catalogName>Winter</catalogName>')" = '[]' ]
+check "an id with no catalog answers []" [ "$(call GetCatalogXmlbyId '<catalogId>9</catalogId>')" = '[]' ]
 
 echo "$pass passed, $fail failed"
 [ "$fail" = 0 ]

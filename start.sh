@@ -13,7 +13,7 @@ mariadbd --user=root --datadir="$run/db" --socket="$run/mysqld.sock" --pid-file=
 for i in $(seq 60); do [ -S "$run/mysqld.sock" ] && break; sleep 1; done
 mariadb -S "$run/mysqld.sock" -u root < db/schema.sql
 
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$top/src" /socket=tcp:127.0.0.1:9090 > "$run/fastcgi.log" 2>&1 &
+fastcgi-mono-server4 /applications=/:"$top/src" /socket=tcp:127.0.0.1:9090 > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 
 cat > "$run/nginx.conf" <<CONF

@@ -28,7 +28,7 @@ namespace IndesignService
                     return response;
                 }
 
-                DataSet dsCatalogs = objSqlService.GetPendingCatalogs(1);
+                DataSet dsCatalogs = objSqlService.GetPendingCatalogs(Convert.ToInt32(dsLogin.Tables[0].Rows[0][0]));
                 if (B2Sell.Common.Utility.ValidateDataTable(dsCatalogs.Tables[0]))
                 {
                     var dt = dsCatalogs.Tables[0];
@@ -81,9 +81,13 @@ namespace IndesignService
                 }
                 return JsonConvert.SerializeObject(lstDictList);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return JsonConvert.SerializeObject(ex);
+                return JsonConvert.SerializeObject(new System.ServiceModel.FaultException<FaultExceptions>(new FaultExceptions()
+                {
+                    Code = "Internal Error",
+                    Message = "The request could not be processed",
+                }));
             }
        }
         public string GetCatalogXmlbyId(int catalogId)
@@ -113,9 +117,13 @@ namespace IndesignService
                 }
                 return JsonConvert.SerializeObject(lstDictList);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return JsonConvert.SerializeObject(ex);
+                return JsonConvert.SerializeObject(new System.ServiceModel.FaultException<FaultExceptions>(new FaultExceptions()
+                {
+                    Code = "Internal Error",
+                    Message = "The request could not be processed",
+                }));
             }
         }
 
@@ -129,9 +137,13 @@ namespace IndesignService
               
                 return JsonConvert.SerializeObject(response);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                return JsonConvert.SerializeObject(ex);
+                return JsonConvert.SerializeObject(new System.ServiceModel.FaultException<FaultExceptions>(new FaultExceptions()
+                {
+                    Code = "Internal Error",
+                    Message = "The request could not be processed",
+                }));
             }
         }
     }

@@ -35,10 +35,13 @@ check()
 }
 
 check "Login answers the user's pending catalogs" [ "$(login one@example.com secret)" = '[{"Id":1,"Name":"Spring","XmlFileName":"spring.xml"}]' ]
+check "Login answers the pending catalogs of the user who logged in" [ "$(login two@example.com secret)" = '[{"Id":3,"Name":"Autumn","XmlFileName":"autumn.xml"}]' ]
 check "a wrong password is refused" grep -qF "Invalid Username and Password" <<< "$(login one@example.com wrong)"
 check "an unknown email is refused" grep -qF "Invalid Username and Password" <<< "$(login nobody@example.com secret)"
 check "an empty password is refused" grep -qF "Invalid Username and Password" <<< "$(login one@example.com '')"
 check "UpdateIndesignFilePath answers file Updated" [ "$(call UpdateIndesignFilePath '<id>1</id><filepath>/done/spring.indd</filepath>')" = '"file Updated"' ]
+answer=$(call UpdateIndesignFilePath "<id>3</id><filepath>/done/$(printf '%01100d' 0).indd</filepath>")
+check "a database error answers a fault with no exception details" eval '[[ $answer == *"The request could not be processed"* && $answer != *MySql* ]]'
 check "the updated catalog leaves Login's pending list" [ "$(login one@example.com secret)" = '[]' ]
 check "GetCatalogXmlbyName answers its catalog with FileUrl" [ "$(call GetCatalogXmlbyName '<catalogName>Autumn</catalogName>')" = '[{"Id":3,"Name":"Autumn","XmlFileName":"autumn.xml","FileUrl":"http://127.0.0.1:8090/data/autumn.xml"}]' ]
 check "GetCatalogXmlbyId answers its catalog with FileUrl" [ "$(call GetCatalogXmlbyId '<catalogId>2</catalogId>')" = '[{"Id":2,"Name":"Summer","XmlFileName":"summer.xml","FileUrl":"http://127.0.0.1:8090/data/summer.xml"}]' ]
